@@ -144,8 +144,9 @@ namespace ReaderStandIn
             {
                 answer = new JObject(new JProperty("Response", 0));
             }
-            Console.WriteLine("net conf answer: " + answer.ToString(Formatting.None));
-            byte[] bytes = Encoding.UTF8.GetBytes(answer.ToString(Formatting.None));
+            string text = answer.ToString(Formatting.None);
+            Console.WriteLine("net conf answer: " + text);
+            byte[] bytes = Encoding.UTF8.GetBytes(text);
             stream.Write(bytes, 0, bytes.Length);
         }
 
