@@ -55,16 +55,28 @@ namespace IDAccess1500Demo
             List<TcpClient> clientList = new List<TcpClient>();
 
             string portServer = Dispatcher.Invoke(() => { return textBoxPortServer.Text; });
-            // Int32.Parse throws on a non-numeric port; this runs on the listener thread, so
-            // nothing here catches it.
-            TcpListener server = new TcpListener(IPAddress.Any, Int32.Parse(portServer)); //listening on all network interfaces
+            Thread me = Thread.CurrentThread;
+            // A non-numeric port or a port in use ends this thread with a message, and the
+            // button shows that nothing listens.
+            TcpListener server;
+            try
+            {
+                server = new TcpListener(IPAddress.Any, Int32.Parse(portServer)); //listening on all network interfaces
 
-            server.Start();
+                server.Start();
+            }
+            catch (Exception)
+            {
+                Dispatcher.Invoke(() => { btnListen.BorderBrush = Brushes.Black; listening = false; });
+                MessageBox.Show("Listening failed. Check the server port entry.");
+                return;
+            }
             while (true)
             {
                 // The flag is read through the dispatcher so this thread sees the value set by the
-                // UI thread. Shutdown can therefore lag by up to one sleep period.
-                if (!Dispatcher.Invoke(() => { return listenThreadKeepAlive; }))
+                // UI thread. Shutdown can therefore lag by up to one sleep period. A thread that a
+                // later start has replaced ends too, even though the flag is true again.
+                if (!Dispatcher.Invoke(() => { return listenThreadKeepAlive && listenThread == me; }))
                 {
                     //terminate myself
                     server.Stop();
@@ -93,23 +105,26 @@ namespace IDAccess1500Demo
                 foreach (TcpClient client in clientList)
                 {
                     // Each accepted client is read once in the same pass it was accepted in, then
-                    // dropped from the list, so every connection is treated as one message.
+                    // closed and dropped from the list, so every connection is treated as one
+                    // message.
                     string data = "";
                     data = data + DateTime.Now.ToString() + "\n";
                     data = data + client.Client.RemoteEndPoint.ToString() + "\n";
                     try
                     {
                         // A read failure is swallowed, so the entry is still logged with its time
-                        // and endpoint but no payload.
+                        // and endpoint but no payload. The poll waits up to a second for the
+                        // reader's message to arrive after the connection was accepted.
+                        client.Client.Poll(1000000, SelectMode.SelectRead);
                         data = data + readData(client.GetStream()) + "\n\n";
                     }
                     catch (Exception) { }
 
                     Dispatcher.Invoke(() => { tBInput.Text = tBInput.Text + data; });
                     Dispatcher.Invoke(() => { sVInput.ScrollToBottom(); });
+                    client.Close();
                 }
 
-                // Clients are removed from the list here without being closed.
                 clientList.Clear();
                 Dispatcher.Invoke(() => { Console.WriteLine("listenThread running"); });
 
@@ -152,14 +167,13 @@ namespace IDAccess1500Demo
                 listenThreadKeepAlive = false;
                 btnListen.BorderBrush = Brushes.Black;
                 listening = false;
-                listenThread = null;
             }
             else//start listening
             {
-                // The thread is started before the keep-alive flag is set back to true. A thread
-                // started right after a stop could otherwise see the old false value on its first
-                // check and exit at once.
-                ThreadStart ts = new ThreadStart(listen);
+                // A thread stopped just before may still hold the port until its next check, so
+                // the new thread waits for it to end before it listens.
+                Thread previous = listenThread;
+                ThreadStart ts = new ThreadStart(() => { previous?.Join(); listen(); });
                 listenThread = new Thread(ts);
                 listenThread.Start();
                 listenThreadKeepAlive = true;
@@ -476,13 +490,14 @@ namespace IDAccess1500Demo
 
                 }
             }
+            udpclient.Close();
 
 
             //update List of reader-IPs
             textBoxIP.Items.Clear();
             foreach (string iP in IPs)
             {
-                Ping pingSender = new Ping();
+                using Ping pingSender = new Ping();
                 // The ping result is ignored. The ping can still make the host fill its ARP cache
                 // for this IP before arp -a runs below.
                 pingSender.Send(IPAddress.Parse(iP));
@@ -570,7 +585,7 @@ namespace IDAccess1500Demo
         {
             //make a command window process...
 
-            Process process = new Process()
+            using Process process = new Process()
             {
                 StartInfo = {
                     FileName = "arp"  ,
@@ -637,9 +652,13 @@ namespace IDAccess1500Demo
                     // The pause gives the reader time to answer before readData runs, since
                     // readData returns an empty string when nothing has arrived yet.
                     Thread.Sleep(1000);
-                    // An empty or partial reply makes deserialization yield null or throw, and the
-                    // null case leaves the network fields untouched.
-                    getNetConfResponse = JsonConvert.DeserializeObject<Response>(readData(stream));
+                    // An empty or partial reply leaves the response null, and with it the network
+                    // fields untouched.
+                    try
+                    {
+                        getNetConfResponse = JsonConvert.DeserializeObject<Response>(readData(stream));
+                    }
+                    catch (JsonException) { }
 
 
                 }
@@ -736,10 +755,14 @@ namespace IDAccess1500Demo
                 {
                     // Send the message to the connected TcpServer.
                     stream.Write(sendBytes, 0, sendBytes.Length);
-                    // Same wait-then-read pattern as in btnNCGet_Click; a slower reply is missed
-                    // and response stays null, so no success or fail message is shown.
+                    // Same wait-then-read pattern as in btnNCGet_Click; a slower or partial reply
+                    // is missed and response stays null, so no success or fail message is shown.
                     Thread.Sleep(1000);
-                    response = JsonConvert.DeserializeObject<Response>(readData(stream));
+                    try
+                    {
+                        response = JsonConvert.DeserializeObject<Response>(readData(stream));
+                    }
+                    catch (JsonException) { }
 
 
                 }
