@@ -673,25 +673,25 @@ namespace IDAccess1500Demo
 
                 // Assumes dotted four-part addresses; a value with fewer than four parts throws
                 // IndexOutOfRangeException when the parts are indexed.
-                string[] IP = getNetConfResponse.Data1.IP1.Split('.');
+                string[] IP = getNetConfResponse.Data.IP.Split('.');
                 tBNCIP0.Text = IP[0];
                 tBNCIP1.Text = IP[1];
                 tBNCIP2.Text = IP[2];
                 tBNCIP3.Text = IP[3];
 
-                string[] Mask = getNetConfResponse.Data1.Mask1.Split('.');
+                string[] Mask = getNetConfResponse.Data.Mask.Split('.');
                 tBNCSN0.Text = Mask[0];
                 tBNCSN1.Text = Mask[1];
                 tBNCSN2.Text = Mask[2];
                 tBNCSN3.Text = Mask[3];
 
-                string[] Gateway = getNetConfResponse.Data1.Gateway1.Split('.');
+                string[] Gateway = getNetConfResponse.Data.Gateway.Split('.');
                 tBNCGW0.Text = Gateway[0];
                 tBNCGW1.Text = Gateway[1];
                 tBNCGW2.Text = Gateway[2];
                 tBNCGW3.Text = Gateway[3];
 
-                string[] DNS = getNetConfResponse.Data1.DNS1.Split('.');
+                string[] DNS = getNetConfResponse.Data.DNS.Split('.');
                 tBNCDNS0.Text = DNS[0];
                 tBNCDNS1.Text = DNS[1];
                 tBNCDNS2.Text = DNS[2];
@@ -699,7 +699,7 @@ namespace IDAccess1500Demo
 
                 // The MAC is expected as six colon-separated parts, matching the six boxes and the
                 // format built again in btnNCMod_Click.
-                string[] MAC = getNetConfResponse.Data1.MAC1.Split(':');
+                string[] MAC = getNetConfResponse.Data.MAC.Split(':');
                 tBNCMAC0.Text = MAC[0];
                 tBNCMAC1.Text = MAC[1];
                 tBNCMAC2.Text = MAC[2];
@@ -712,28 +712,28 @@ namespace IDAccess1500Demo
 
         private void btnNCMod_Click(object sender, RoutedEventArgs e)
         {
-            string IP1 = tBNCIP0.Text + "." + tBNCIP1.Text + "." + tBNCIP2.Text + "." + tBNCIP3.Text;
-            string Mask1 = tBNCSN0.Text + "." + tBNCSN1.Text + "." + tBNCSN2.Text + "." + tBNCSN3.Text;
-            string Gateway1 = tBNCGW0.Text + "." + tBNCGW1.Text + "." + tBNCGW2.Text + "." + tBNCGW3.Text;
-            string DNS1 = tBNCDNS0.Text + "." + tBNCDNS1.Text + "." + tBNCDNS2.Text + "." + tBNCDNS3.Text;
-            string MAC1 = tBNCMAC0.Text + ":" + tBNCMAC1.Text + ":" + tBNCMAC2.Text + ":" + tBNCMAC3.Text + ":" + tBNCMAC4.Text + ":" + tBNCMAC5.Text;
-            JObject SetGetNetConfRequest = new JObject(
+            string IP = tBNCIP0.Text + "." + tBNCIP1.Text + "." + tBNCIP2.Text + "." + tBNCIP3.Text;
+            string Mask = tBNCSN0.Text + "." + tBNCSN1.Text + "." + tBNCSN2.Text + "." + tBNCSN3.Text;
+            string Gateway = tBNCGW0.Text + "." + tBNCGW1.Text + "." + tBNCGW2.Text + "." + tBNCGW3.Text;
+            string DNS = tBNCDNS0.Text + "." + tBNCDNS1.Text + "." + tBNCDNS2.Text + "." + tBNCDNS3.Text;
+            string MAC = tBNCMAC0.Text + ":" + tBNCMAC1.Text + ":" + tBNCMAC2.Text + ":" + tBNCMAC3.Text + ":" + tBNCMAC4.Text + ":" + tBNCMAC5.Text;
+            JObject SetNetConfRequest = new JObject(
                 new JProperty("Command", "CMD_SetNetConf"),
                 new JProperty("Data",
                     new JObject(
-                        new JProperty("IP", IP1),
-                        new JProperty("Mask", Mask1),
-                        new JProperty("Gateway", Gateway1),
-                        new JProperty("DNS", DNS1),
-                        new JProperty("MAC", MAC1))));
+                        new JProperty("IP", IP),
+                        new JProperty("Mask", Mask),
+                        new JProperty("Gateway", Gateway),
+                        new JProperty("DNS", DNS),
+                        new JProperty("MAC", MAC))));
             //Input Check
-            if (!Matcher.isIPConsistent(IP1) || !Matcher.isIPConsistent(Mask1) || !Matcher.isIPConsistent(Gateway1) || !Matcher.isIPConsistent(DNS1) || !Matcher.isMACConsistent(MAC1))
+            if (!Matcher.isIPConsistent(IP) || !Matcher.isIPConsistent(Mask) || !Matcher.isIPConsistent(Gateway) || !Matcher.isIPConsistent(DNS) || !Matcher.isMACConsistent(MAC))
             {
                 
                     MessageBox.Show("bad input.");
                     return;
             }
-            Byte[] sendBytes = Encoding.Default.GetBytes(SetGetNetConfRequest.ToString());
+            Byte[] sendBytes = Encoding.Default.GetBytes(SetNetConfRequest.ToString());
 
             TcpClient tcpClient = new TcpClient();
             // Connect to the server
@@ -774,9 +774,9 @@ namespace IDAccess1500Demo
             
             if (response != null)
             {
-                // Only a Response1 value of 1 counts as success; any other value, including an
+                // Only a ResponseCode value of 1 counts as success; any other value, including an
                 // unset default, is reported as failure.
-                if (response.Response1 == 1)
+                if (response.ResponseCode == 1)
                 {
                     MessageBox.Show("Set NetConf success.");
                 }

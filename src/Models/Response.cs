@@ -8,27 +8,21 @@ namespace IDAccess1500Demo.Models
     public class Response
     {
         [JsonProperty("Response")]
-        public int Response1 { get; set; }
+        public int ResponseCode { get; set; }
 
-        [JsonProperty("Data")]
-        public Data Data1 { get; set; }
+        public Data Data { get; set; }
     }
 
     public class Data
     {
-        [JsonProperty("IP")]
-        public string IP1 { get; set; }
+        public string IP { get; set; }
 
-        [JsonProperty("Mask")]
-        public string Mask1 { get; set; }
+        public string Mask { get; set; }
 
-        [JsonProperty("Gateway")]
-        public string Gateway1 { get; set; }
+        public string Gateway { get; set; }
 
-        [JsonProperty("DNS")]
-        public string DNS1 { get; set; }
+        public string DNS { get; set; }
 
-        [JsonProperty("MAC")]
-        public string MAC1 { get; set; }
+        public string MAC { get; set; }
     }
 }
