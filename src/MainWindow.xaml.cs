@@ -152,7 +152,7 @@ namespace IDAccess1500Demo
                 i = stream.Read(bytes, 0, bytes.Length);
                 // Only the first i bytes are decoded, because the buffer keeps stale bytes from
                 // earlier, longer reads.
-                responseData = responseData + $"{System.Text.Encoding.ASCII.GetString(bytes, 0, i)}";
+                responseData = responseData + System.Text.Encoding.ASCII.GetString(bytes, 0, i);
 
             }
             return (responseData);
@@ -320,11 +320,11 @@ namespace IDAccess1500Demo
             {
                 tboxSent = tboxSent + "L";
             }
-            // Slider values are whole numbers from 0 to 7 because snapping is on, so Parse of "5"
-            // works and each value becomes three digits. Order: optional L, relay bits, buzzer
-            // bits, then the optional colour and LED bits.
-            tboxSent = tboxSent + intToBinary3String(Int32.Parse(sbRelay.Value.ToString()));
-            tboxSent = tboxSent + intToBinary3String(Int32.Parse(sbBuzzer.Value.ToString()));
+            // Slider values are whole numbers from 0 to 7 because snapping is on, so each value
+            // becomes three digits. Order: optional L, relay bits, buzzer bits, then the optional
+            // colour and LED bits.
+            tboxSent = tboxSent + intToBinary3String((int)sbRelay.Value);
+            tboxSent = tboxSent + intToBinary3String((int)sbBuzzer.Value);
 
             if (chkBColors.IsChecked.Value)
             {
@@ -333,31 +333,31 @@ namespace IDAccess1500Demo
                 // setLEDColorPreview.
                 if (tBRed.IsChecked.Value)
                 {
-                    tboxSent = tboxSent + 1.ToString();
+                    tboxSent = tboxSent + "1";
                 }
                 else {
-                    tboxSent = tboxSent + 0.ToString();
+                    tboxSent = tboxSent + "0";
                 }
 
                 if (tBGreen.IsChecked.Value)
                 {
-                    tboxSent = tboxSent + 1.ToString();
+                    tboxSent = tboxSent + "1";
                 }
                 else {
-                    tboxSent = tboxSent + 0.ToString();
+                    tboxSent = tboxSent + "0";
                 }
 
                 if (tBBlue.IsChecked.Value)
                 {
-                    tboxSent = tboxSent + 1.ToString();
+                    tboxSent = tboxSent + "1";
                 }
                 else {
-                    tboxSent = tboxSent + 0.ToString();
+                    tboxSent = tboxSent + "0";
                 }
 
                 // With colours on, the string has 12 digits, otherwise 6, which are the two
                 // lengths the send-box pattern accepts.
-                tboxSent = tboxSent + intToBinary3String(Int32.Parse(sbLED.Value.ToString()));
+                tboxSent = tboxSent + intToBinary3String((int)sbLED.Value);
 
             }
             textBoxSend.Text = tboxSent;
@@ -373,29 +373,29 @@ namespace IDAccess1500Demo
             string erg = "";
             if (input >= 4)
             {
-                erg = erg + 1.ToString();
+                erg = erg + "1";
                 input = input - 4;
             }
             else {
-                erg = erg + 0.ToString();
+                erg = erg + "0";
 
             }
             if (input >= 2)
             {
-                erg = erg + 1.ToString();
+                erg = erg + "1";
                 input = input - 2;
             }
             else {
-                erg = erg + 0.ToString();
+                erg = erg + "0";
 
             }
 
             if (input >= 1)
             {
-                erg = erg + 1.ToString();
+                erg = erg + "1";
             }
             else {
-                erg = erg + 0.ToString();
+                erg = erg + "0";
 
             }
             return (erg);
@@ -478,7 +478,7 @@ namespace IDAccess1500Demo
                 }
                 if (receiveBytes != null)
                 {
-                    string responseData = $"{Encoding.ASCII.GetString(receiveBytes, 0, receiveBytes.Length)}"; //make a string out of the byte array from BC response
+                    string responseData = Encoding.ASCII.GetString(receiveBytes, 0, receiveBytes.Length); //make a string out of the byte array from BC response
 
                     // A reader that answers more than once is listed only once.
                     if (!IPs.Contains(ep.Address.ToString()))// as long as Ip isnt in the list we add it
