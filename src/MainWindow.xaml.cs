@@ -507,14 +507,14 @@ namespace IDAccess1500Demo
 
             List<IGrouping<string, MACIpPair>> MacsOnMultibleIps = checkForRedundantMACs(IPs, GetMACIpPairs());
             string redundantMACString = "";
-            bool first = false;
+            bool redundantFound = false;
             foreach (var group in MacsOnMultibleIps)
             {
                 // Only MACs seen on more than one IP are reported. The flag marks that at least
                 // one such group exists, so the header text is added only then.
                 if (group.Count() > 1)
                 {
-                    first = true;
+                    redundantFound = true;
                     redundantMACString = redundantMACString + "(";
                     foreach (var group2 in group)
                     {
@@ -531,7 +531,7 @@ namespace IDAccess1500Demo
                 }
             }
 
-            if (first)
+            if (redundantFound)
             {
                 redundantMACString = redundantMACString.Insert(0, "identical MAC-adresses on: ");
             }
